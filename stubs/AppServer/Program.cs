@@ -32,7 +32,7 @@ namespace AppServer
             host.Open();
             Console.WriteLine("AppServer listening on " + address);
             Console.ReadLine();
-            host.Close();
+            Environment.Exit(0);
         }
 
         /// <summary>Runs sql with values bound as @p1, @p2, ...; fills rows and returns their count, or the rows changed.</summary>
