@@ -27,13 +27,11 @@ namespace KNmSalmiBD.Tests
             Assert.Equal(0, errorCount);
         }
 
-        object[] Select(string sql, params object[] values)
+        /// <summary>The rows that EjecutarSQL reads for {sql, values...}.</summary>
+        object[] Select(params object[] input)
         {
             object dataOut;
             string error;
-            var input = new object[values.Length + 1];
-            input[0] = sql;
-            values.CopyTo(input, 1);
             salmi.EjecutarSQL(input, out dataOut, out error);
             return (object[])dataOut;
         }
