@@ -24,7 +24,7 @@ namespace KNmSalmiBD
     {
         /// <summary>
         /// Stays null until Set_Appserver runs, so every other member needs Set_Appserver first. It
-        /// is replaced by a new channel on each reconnect.
+        /// is aborted and replaced by a new channel on each reconnect.
         /// </summary>
         private ISalmiService com = null;
         /// <summary>
@@ -206,14 +206,14 @@ namespace KNmSalmiBD
         private string g_valueB;
         /// <summary>
         /// Order matters: the channel must be rebuilt before the login is replayed on it. A login
-        /// result of 1 is treated as failure and raised with the service's error text. The 0 that
-        /// ProgramLogin returns on communication or timeout errors does not throw here.
+        /// result of 1 is treated as failure and raised with the service's error text, and so is the
+        /// 0 that ProgramLogin returns with p_data_out set to 0 on communication or timeout errors.
         /// </summary>
         private void InicializaServer()
 
         {
             this.Set_Appserver(this.g_valueA, this.g_valueB);
-            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror)==1)
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror)==1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
         public void Set_Appserver(string valueA, string valueB)
@@ -222,6 +222,8 @@ namespace KNmSalmiBD
             // Stored before the channel is created, so a reconnect reuses exactly these values.
             g_valueA=valueA;
             g_valueB=valueB;
+            // The channel being replaced is aborted, as it may be faulted, so its connection is released.
+            if (com != null) ((System.ServiceModel.IClientChannel)this.com).Abort();
             com = new ServiceWrapper<ISalmiService>(valueA, valueB).Channel;
         }
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
