@@ -78,7 +78,7 @@ namespace KNmSalmiBD
             if (Params is DBNull)
                 Params = "";
             object[] lparams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 lparams = (object[])Params;
             else
             {
@@ -255,7 +255,7 @@ namespace KNmSalmiBD
         {
             object[] lDatain;
 
-            if (pDataIN is DBNull || pDataIN is System.DBNull)
+            if (pDataIN is DBNull)
             {
                 lDatain = new object[1];
                 lDatain[0] = "";
