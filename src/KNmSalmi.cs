@@ -234,11 +234,10 @@ namespace KNmSalmiBD
                 // even if this login fails.
                 g_data_in = p_data_in;
                 
+                object[] lData;
                 // p_data_in must be an object[]. Any other value ends in the general catch as a
                 // COMException.
-                object[] pData = (object[])p_data_in;
-                object[] lData;
-                int rr = com.ProgramLogin(pData, out lData, out p_txtError);
+                int rr = com.ProgramLogin((object[])p_data_in, out lData, out p_txtError);
                 p_data_out = lData;
                 return rr;
             }
@@ -302,9 +301,8 @@ namespace KNmSalmiBD
         {
             try
             {
-                object[] pArrPrograma1 = (object[])pArrPrograma;
                 object[] pDataOUT1;
-                com.BuscarPathProgramaArreglo(pArrPrograma1, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
                 pDataOUT = pDataOUT1;
             }
             catch (FaultException fe) { throw new COMException(fe.Message); }
@@ -317,9 +315,7 @@ namespace KNmSalmiBD
         {
             try
             {
-                object[] pDatain = (object[])pDataIN;
-                int ret = com.GenerarRMT(pDatain);
-                return ret;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException fe) { throw new COMException(fe.Message); }
             catch (CommunicationException ce) { throw new COMException(ce.GetType().FullName + "  " + this.Message); }
@@ -330,8 +326,7 @@ namespace KNmSalmiBD
         {
             try
             {
-                object[] pDatain = (object[])pDataIN;
-                com.AsignaEmpresa(pDatain);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException fe) { throw new COMException(fe.Message); }
             catch (CommunicationException ce) { throw new COMException(ce.GetType().FullName + "  " + this.Message); }
@@ -340,16 +335,14 @@ namespace KNmSalmiBD
         }
         /// <summary>
         /// Like AS_ApplyUpdates, this retries once after a reconnect, for both communication errors
-        /// and timeouts. The cast is repeated inside each retry branch because pDatain is scoped to
-        /// the try block.
+        /// and timeouts.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             try
             {
-                object[] pDatain = (object[])pDataIN;
                 object[] pDataOUT1;
-                int ret = com.EjecutarSQL(pDatain, out pDataOUT1, out pStError);
+                int ret = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return ret;
             }
@@ -358,18 +351,16 @@ namespace KNmSalmiBD
             {
                 //Reconecta el contexto -- se adiciono para solucionar problemas de bloqueo del wcf
                 InicializaServer();
-                object[] pDatain = (object[])pDataIN;
                 object[] pDataOUT1;
-                int ret = com.EjecutarSQL(pDatain, out pDataOUT1, out pStError);
+                int ret = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return ret;
             }
             catch (TimeoutException te) 
             {
                 InicializaServer();
-                object[] pDatain = (object[])pDataIN;
                 object[] pDataOUT1;
-                int ret = com.EjecutarSQL(pDatain, out pDataOUT1, out pStError);
+                int ret = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return ret;
             }
