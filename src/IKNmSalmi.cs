@@ -17,7 +17,7 @@ namespace KNmSalmiBD
     Guid("212C686F-F607-4665-A629-D3F0867F2685")]
     public interface IKNmSalmi
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String address, String service);
         /// <summary>
         /// Returns the service's login result. The bridge treats 1 as a failed login.
         /// </summary>

@@ -202,8 +202,8 @@ namespace KNmSalmiBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_address;
+        private string g_service;
         /// <summary>
         /// Order matters: the channel must be rebuilt before the login is replayed on it. A login
         /// result of 1 is treated as failure and raised with the service's error text, and so is the
@@ -212,19 +212,19 @@ namespace KNmSalmiBD
         private void InicializaServer()
 
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_address, this.g_service);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror)==1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string service)
         {
 
             // Stored before the channel is created, so a reconnect reuses exactly these values.
-            g_valueA=valueA;
-            g_valueB=valueB;
+            g_address=address;
+            g_service=service;
             // The channel being replaced is aborted, as it may be faulted, so its connection is released.
             if (com != null) ((System.ServiceModel.IClientChannel)this.com).Abort();
-            com = new ServiceWrapper<ISalmiService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ISalmiService>(address, service).Channel;
         }
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
