@@ -5,14 +5,19 @@ using Xunit;
 
 namespace KNmSalmiBD.Tests
 {
-    public class JobTests : IClassFixture<Server>, IDisposable
+    /// <summary>
+    /// Each test starts its own server: Mono's listener drops a connection that comes in while it is
+    /// still closing the one before, and the caller then waits for ever.
+    /// </summary>
+    public class JobTests : IDisposable
     {
+        readonly Server server = new Server();
         readonly KNmSalmi salmi;
         object ownerData = null;
 
-        public JobTests(Server server) { salmi = server.Connect(); }
+        public JobTests() { salmi = server.Connect(); }
 
-        public void Dispose() { salmi.Dispose(); }
+        public void Dispose() { salmi.Dispose(); server.Dispose(); }
 
         static string Text(object packet) { return Encoding.UTF8.GetString((byte[])packet); }
 

@@ -18,7 +18,7 @@ namespace KNmSalmiBD.Tests
                 server.Restart();
                 object dataOut;
                 string error;
-                server.Connect().EjecutarSQL(new object[] { "CREATE TABLE NEW (NAME TEXT)" }, out dataOut, out error);
+                sql.EjecutarSQL(new object[] { "CREATE TABLE NEW (NAME TEXT)" }, out dataOut, out error);
 
                 int count;
                 Assert.Equal(System.DBNull.Value, updates.AS_ApplyUpdates("NEW", Encoding.UTF8.GetBytes("Ana"), -1, out count, ref ownerData));
